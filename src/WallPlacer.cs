@@ -1,9 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using _Scripts.BuildingSystem.MaterialSetterS;
-using _Scripts.BuildingSystem.Pipe;
 using _Scripts.BuildingSystem.TowerShoots;
-using _Scripts.BuildingSystem.Walls;
 using UnityEngine;
 
 /// <summary>
