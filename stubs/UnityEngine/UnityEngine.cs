@@ -14,16 +14,14 @@ namespace UnityEngine
 
         public Vector3(float x, float y, float z) { this.x = x; this.y = y; this.z = z; }
 
+        internal float sqrMagnitude => x * x + y * y + z * z;
+
         public static Vector3 operator +(Vector3 a, Vector3 b) => new Vector3(a.x + b.x, a.y + b.y, a.z + b.z);
         public static Vector3 operator -(Vector3 a, Vector3 b) => new Vector3(a.x - b.x, a.y - b.y, a.z - b.z);
         public static Vector3 operator *(Vector3 a, float d) => new Vector3(a.x * d, a.y * d, a.z * d);
 
         // Equal within 1e-5, as in the engine; Equals stays exact.
-        public static bool operator ==(Vector3 a, Vector3 b)
-        {
-            Vector3 d = a - b;
-            return d.x * d.x + d.y * d.y + d.z * d.z < 1e-10f;
-        }
+        public static bool operator ==(Vector3 a, Vector3 b) => (a - b).sqrMagnitude < 1e-10f;
         public static bool operator !=(Vector3 a, Vector3 b) => !(a == b);
         public override bool Equals(object other) => other is Vector3 v && x == v.x && y == v.y && z == v.z;
         public override int GetHashCode() => (x, y, z).GetHashCode();
@@ -104,8 +102,7 @@ namespace UnityEngine
             int found = 0;
             foreach (Collider c in Object.FindObjectsOfType<Collider>())
             {
-                Vector3 d = c.transform.position - position;
-                if (found < results.Length && (layerMask & 1 << c.gameObject.layer) != 0 && d.x * d.x + d.y * d.y + d.z * d.z <= radius * radius)
+                if (found < results.Length && (layerMask & 1 << c.gameObject.layer) != 0 && (c.transform.position - position).sqrMagnitude <= radius * radius)
                     results[found++] = c;
             }
             return found;
