@@ -262,7 +262,7 @@ public class WallPlacer : MonoBehaviour
         }
 
         //remove points so walls have enough space 
-        for (int i = 0; i < Pos.Count(); i++)
+        for (int i = Pos.Count()-1; i >= 0; i--)
         {
             if (i != 0 && i%4 != 0)
             {
@@ -270,7 +270,7 @@ public class WallPlacer : MonoBehaviour
             }
         }
         // remove points on the same layer
-        for (int i = 0; i < Pos.Count()-1; i++)
+        for (int i = Pos.Count()-2; i >= 0; i--)
         {
             // Diagonal neighbours are kept untouched.
             if (Mathf.Abs(Pos[i].Item1.x - Pos[i + 1].Item1.x) > 0.2f && Mathf.Abs(Pos[i].Item1.z - Pos[i+1].Item1.z) > 0.2f)

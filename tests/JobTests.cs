@@ -195,23 +195,23 @@ public class JobTests
         GameObject cursor = Cursor();
         WallPlacer placer = Preview(cursor, new Vector3(8, 0, 0));
         Quaternion along = Quaternion.Euler(-90, 180, 0);
-        Assert.Equal(new[] { 0f, 4f }, Walls(placer).Select(w => w.transform.position.x));
+        Assert.Equal(new[] { 0f }, Walls(placer).Select(w => w.transform.position.x));
         Assert.All(Walls(placer), w => Assert.True(w.transform.rotation == along && w.GetComponent<BoxCollider>().isTrigger));
         Assert.True(cursor.transform.rotation == along);
 
         Build(placer, cursor, true);
-        Assert.Equal(new[] { 0f, 4f, 8f }, Walls(placer).Select(w => w.transform.position.x));
+        Assert.Equal(new[] { 0f, 8f }, Walls(placer).Select(w => w.transform.position.x));
         Assert.All(Walls(placer), w => Assert.True(w.transform.rotation == along && !w.GetComponent<BoxCollider>().isTrigger
             && w.GetComponent<Renderer>().material == MatDefault && w.GetComponent<MaterialSetter>() == null));
     }
 
     [Fact]
-    public void DiagonalWallStepsBothAxes()
+    public void DiagonalWallStepsBothAxesKeepingEveryFourthPoint()
     {
-        WallPlacer placer = Preview(Cursor(), new Vector3(4, 0, 4));
+        WallPlacer placer = Preview(Cursor(), new Vector3(8, 0, 8));
         GameObject[] walls = Walls(placer);
         Assert.Equal(2, walls.Length);
-        Assert.True(walls[0].transform.position == new Vector3(0, 0, 0) && walls[1].transform.position == new Vector3(2, 0, 2));
+        Assert.True(walls[0].transform.position == new Vector3(0, 0, 0) && walls[1].transform.position == new Vector3(4, 0, 4));
         Assert.All(walls, w => Assert.True(w.transform.rotation == Quaternion.Euler(-90, 135, 0)));
     }
 
@@ -219,7 +219,7 @@ public class JobTests
     public void UnplaceableLastSegmentIsDestroyedAndNoEndPiecePlaced()
     {
         GameObject cursor = Cursor();
-        WallPlacer placer = Preview(cursor, new Vector3(8, 0, 0));
+        WallPlacer placer = Preview(cursor, new Vector3(8, 0, 8));
         placer.AllPartsOfTheWall.Last().GetComponent<MaterialSetter>().CanBePlaced = false;
         Build(placer, cursor, true);
         Assert.True(Walls(placer).Single().transform.position == new Vector3(0, 0, 0));
