@@ -1,4 +1,4 @@
-// The start: plays the engine's part. It builds one scene in code, runs it frame by frame and prints what each job did.
+// The start: plays the engine's part. It builds one scene in code, runs it frame by frame and prints what each script did.
 using System;
 using _Scripts.BuildingSystem.MaterialSetterS;
 using _Scripts.BuildingSystem.TowerShoots;
@@ -47,7 +47,7 @@ cursor.AddComponent<BoxCollider>().isTrigger = true;
 cursor.AddComponent<Renderer>().material = new Material("Preview");
 cursor.AddComponent<MaterialSetter>().MatDefault = new Material("Default");
 
-Console.WriteLine("J1 camera follow, J4 tower: the player walks past the tower at (0, 0, 0)");
+Console.WriteLine("Camera follow and tower: the player walks past the tower at (0, 0, 0)");
 int shots = 0;
 for (int frame = 1; frame <= 60; frame++)
 {
@@ -70,7 +70,7 @@ Engine.Frame();
 Engine.Frame();
 Console.WriteLine($"  player at y -10: camera {before} -> {cameraRig.transform.position}");
 
-Console.WriteLine("J2 screen shake");
+Console.WriteLine("Screen shake");
 Vector3 rest = shake.transform.localPosition;
 shake.StartCoroutine(shake.ScreenShake(0.1f, 0.5f));
 for (int frame = 0; frame < 8; frame++)
@@ -80,7 +80,7 @@ for (int frame = 0; frame < 8; frame++)
 }
 Console.WriteLine($"  after: {shake.transform.localPosition}, was {rest}");
 
-Console.WriteLine("J3 canvas");
+Console.WriteLine("Canvas");
 CanvasManager.Instance.flash();
 Console.WriteLine($"  flash panel triggers: {string.Join(", ", canvas.flashPanel.triggers)}");
 CanvasManager second = new GameObject("Canvas 2").AddComponent<CanvasManager>();
@@ -102,7 +102,7 @@ void ShowWalls(string title)
     }
 }
 
-Console.WriteLine("J5 wall building: click at (0, 0, 0), move the cursor to (8, 0, 0), click");
+Console.WriteLine("Wall building: click at (0, 0, 0), move the cursor to (8, 0, 0), click");
 Input.Click(0);
 Build();
 cursor.transform.position = new Vector3(8, 0, 0);
@@ -112,7 +112,7 @@ Input.Click(0);
 Build();
 ShowWalls("  placed:");
 
-Console.WriteLine("J6 wall reset: click at (8, 0, 0), move the cursor to (8, 0, 8), reset");
+Console.WriteLine("Wall reset: click at (8, 0, 0), move the cursor to (8, 0, 8), reset");
 Input.Click(0);
 Build();
 cursor.transform.position = new Vector3(8, 0, 8);
